@@ -69,9 +69,7 @@ namespace FamilyHotelLicenseRegistor
 					}
 				}
 
-				// Success depends on the source file still existing, not on the copied
-				// destination.
-				return File.Exists(args[0]) ? 0 : -1;
+				return File.Exists(destinationFileName) ? 0 : -1;
 			}
 			catch (Exception ex)
 			{

@@ -62,6 +62,17 @@ namespace FamilyHotelLicenseRegistor.Tests
 		}
 
 		[Fact]
+		public void RegistersLicenseMovedToAnotherNameInItsFolder()
+		{
+			string license = Make("dest/a.license");
+			Make("dest/z.license");
+			string target = Path.Combine(Path.GetDirectoryName(license), "b.license");
+
+			Assert.Equal(0, Run(license, target));
+			Assert.Equal(new[] { target }, Directory.GetFiles(Path.GetDirectoryName(target)));
+		}
+
+		[Fact]
 		public void RefusesMissingArgumentsLicenseOrFolder()
 		{
 			string license = Make("new.license");
